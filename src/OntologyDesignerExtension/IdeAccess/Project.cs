@@ -1,0 +1,180 @@
+using EnvDTE;
+using Microsoft.VisualStudio;
+using Microsoft.VisualStudio.Shell;
+using System;
+using System.IO;
+using Norrovio.OntologyDesigner.Common.EditorDependencies;
+using Norrovio.Utils.Helpers;
+
+namespace Norrovio.OntologyDesigner.IdeAccess
+{
+	public class Project : BaseProjectItem, IProject
+	{
+		private global::EnvDTE.Project project;
+
+		private string GetPath()
+		{
+			string directoryName = System.IO.Path.GetDirectoryName(this.project.FullName);
+			if (!directoryName.EndsWith("\\"))
+			{
+				directoryName += "\\";
+			}
+			if (!Directory.Exists(directoryName))
+			{
+				if (this.project.ProjectItems.Count > 0)
+				{
+					global::EnvDTE.ProjectItem obj = this.project.ProjectItems.Item(1);
+					string text;
+					if (new Guid(obj.Kind) == VSConstants.GUID_ItemType_PhysicalFolder)
+					{
+						text = obj.get_FileNames(0);
+						if (text.EndsWith("\\"))
+						{
+							text = text.Substring(0, text.Length - 1);
+						}
+					}
+					else
+					{
+						text = this.project.ProjectItems.Item(1).get_FileNames(0);
+					}
+					directoryName = System.IO.Path.GetDirectoryName(text);
+					if (!directoryName.EndsWith("\\"))
+					{
+						directoryName += "\\";
+					}
+					if (!Directory.Exists(directoryName))
+					{
+						directoryName = null;
+					}
+				}
+				else
+				{
+					directoryName = null;
+				}
+			}
+			return directoryName;
+		}
+
+		private bool GetIsWebsite()
+		{
+			return this.project.Object is global::VsWebSite.VSWebSite;
+		}
+
+		public Project(global::EnvDTE.Project project)
+		{
+			ObjectHelper.CheckNotNull(project, "project");
+			this.project = project;
+		}
+
+		public string Path(int index)
+		{
+			if (index != 0)
+			{
+				throw new ArgumentOutOfRangeException("index");
+			}
+			return this.GetPath();
+		}
+
+		public string FileName(int index)
+		{
+			if (index != 0)
+			{
+				throw new ArgumentOutOfRangeException("index");
+			}
+			return System.IO.Path.GetFileName(this.project.FileName);
+		}
+
+		public IProjectItem GetItem(int index)
+		{
+			return new ProjectItemProxy(this.project.ProjectItems.Item(index + 1));
+		}
+
+		public IProjectItem GetItem(string filename)
+		{
+			global::EnvDTE.ProjectItem projectItem = this.InternalFindItem(this.project.ProjectItems, filename);
+			if (projectItem != null)
+			{
+				return new ProjectItemProxy(projectItem);
+			}
+			return null;
+		}
+
+		public IProjectItem AddFolder(string filename)
+		{
+			return this.InternalAddFolder(this.project.ProjectItems, filename);
+		}
+
+		public IProjectItem AddFromDirectory(string filename)
+		{
+			return this.InternalAddFromDirectory(this.project.ProjectItems, filename);
+		}
+
+		public IProjectItem AddFromFile(string filename)
+		{
+			return this.InternalAddFromFile(this.project.ProjectItems, filename);
+		}
+
+		public IProjectItem EnsureFolder(string filename)
+		{
+			return this.InternalEnsureFolder(this.project.ProjectItems, this.GetPath(), filename);
+		}
+
+		public IProjectItem EnsureFile(string filename)
+		{
+			return this.InternalEnsureFile(this.project.ProjectItems, this.GetPath(), filename);
+		}
+
+		public bool Exists(string filename)
+		{
+			return this.InternalFindItem(this.project.ProjectItems, filename) != null;
+		}
+
+		public string FullName
+		{
+			get
+			{
+				return this.project.FullName;
+			}
+		}
+
+		public int Count
+		{
+			get
+			{
+				return this.project.ProjectItems.Count;
+			}
+		}
+
+		public bool IsWebsite
+		{
+			get
+			{
+				return this.GetIsWebsite();
+			}
+		}
+
+		public string Name
+		{
+			get
+			{
+				return this.project.Name;
+			}
+		}
+
+		public string Kind
+		{
+			get
+			{
+				return "Project";
+			}
+		}
+
+		public int FileCount
+		{
+			get
+			{
+				return 0;
+			}
+		}
+	}
+}
