@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Moq;
+using Norrovio.OntologyDesigner.Base.Ontology;
 using Norrovio.OntologyDesigner.Common;
 using Norrovio.OntologyDesigner.IdeAccess;
 using Norrovio.OntologyDesigner.Specialized.Scripts;
@@ -31,7 +32,7 @@ namespace Norrovio.OntologyDesigner.Tests
             using (var document = Open())
             {
                 var definition = document.Definition;
-                var templateItems = document.Templates.Single().Sections.SelectMany(s => s.ChildNodes.Cast<System.Xml.XmlElement>()).ToList();
+                var templateItems = document.Templates.Single().Sections.SelectMany(BaseDefinition.GetItems).ToList();
                 definition.AddItem(templateItems[0]);
                 var article = definition.AddItem(templateItems[1]);
                 definition.SetAttribute(article, "Name", "News");
