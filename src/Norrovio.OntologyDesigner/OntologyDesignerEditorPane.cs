@@ -336,6 +336,7 @@ namespace Norrovio.OntologyDesigner
             switch(dwSave)
             {
                 case VSSAVEFLAGS.VSSAVE_Save:
+                case VSSAVEFLAGS.VSSAVE_SilentSave:
                 case VSSAVEFLAGS.VSSAVE_SaveCopyAs:
                     try
                     {
@@ -351,7 +352,6 @@ namespace Norrovio.OntologyDesigner
                     }
                 break;
                 case VSSAVEFLAGS.VSSAVE_SaveAs:
-                case VSSAVEFLAGS.VSSAVE_SilentSave:
                     try
                     {
                         var dialog = new Microsoft.Win32.SaveFileDialog();
@@ -458,9 +458,17 @@ namespace Norrovio.OntologyDesigner
                                 {
                                     fileChangeEx.IgnoreFile(fileCookie, null, 1);
                                     DoCloseDocument();
-                                    DoLoadDocument(file);
-                                    fileChangeEx.SyncFile(documentPath);
-                                    fileChangeEx.IgnoreFile(fileCookie, null, 0);
+                                    try
+                                    {
+                                        DoLoadDocument(file);
+                                        fileChangeEx.SyncFile(documentPath);
+                                        fileChangeEx.IgnoreFile(fileCookie, null, 0);
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        DoCloseDocument();
+                                        editorControl.SetErrorMessage(ExceptionHelper.GetNestedMessages(ex));
+                                    }
                                 }
                             });
                 }

@@ -29,7 +29,7 @@ namespace Norrovio.OntologyDesigner.Tests
             var item = new Mock<ProjectItem>();
             item.Setup(i => i.Kind).Returns(kind);
             item.Setup(i => i.FileCount).Returns(1);
-            item.Setup(i => i.get_FileNames(It.IsAny<short>())).Returns(path);
+            item.Setup(i => i.get_FileNames(It.IsAny<short>())).Returns((short index) => new[] { path }[index - 1]);
             item.Setup(i => i.ProjectItems).Returns((children ?? Items()).Object);
             return item.Object;
         }

@@ -29,7 +29,7 @@ namespace Norrovio.OntologyDesigner.IdeAccess
                 var item = items.Item(i);
                 // we need to check each filename separately because there could be
                 // multiple files assigned with one project item
-                for (int j = 0; j <= item.FileCount; j++)
+                for (int j = 1; j <= item.FileCount; j++)
                     if (GetFilename(item.FileNames[(short)j]).ToLower() == filename)
                         return item;
             }
