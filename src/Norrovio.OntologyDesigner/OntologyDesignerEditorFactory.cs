@@ -10,7 +10,7 @@ using System.Windows.Interactivity;
 
 namespace Norrovio.OntologyDesigner
 {
-    [Guid("18832a57-88f4-4b4e-8a56-8ced914a8b7b")]
+    [Guid(GuidList.guidOntologyDesignerEditorFactoryString)]
     public sealed class OntologyDesignerEditorFactory : IVsEditorFactory, IDisposable
     {
         #region Fields

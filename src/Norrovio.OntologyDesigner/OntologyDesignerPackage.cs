@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
+using Microsoft.VisualStudio;
 using Microsoft.VisualStudio.Shell;
 using Microsoft.VisualStudio.Shell.Interop;
 
@@ -11,7 +12,7 @@ namespace Norrovio.OntologyDesigner
     [ProvideMenuResource("Menus.ctmenu", 1)]
     [ProvideEditorExtension(typeof(OntologyDesignerEditorFactory), ".definition", 50,
         ProjectGuid = // this must be specified to open proper text editor by default
-           "{A2FE74E1-B743-11d0-AE1A-00A0C90FFFC3}", TemplateDir = "Templates",
+           VSConstants.CLSID.MiscellaneousFilesProject_string, TemplateDir = "Templates",
         NameResourceID = 105, DefaultName = "Norrovio.OntologyDesigner")]
     [Guid(GuidList.guidOntologyDesignerPkgString)]
     public sealed class OntologyDesignerPackage : Package

@@ -39,7 +39,7 @@ namespace Norrovio.OntologyDesigner.IdeAccess
         {
             try
             {
-                return new ProjectItemProxy(items.AddFolder(filename, "{6BB5F8EF-4483-11D3-8BCF-00C04F8EC28C}"));
+                return new ProjectItemProxy(items.AddFolder(filename, EnvDTE.Constants.vsProjectItemKindPhysicalFolder));
             }
             catch (Exception ex)
             {
@@ -90,7 +90,7 @@ namespace Norrovio.OntologyDesigner.IdeAccess
             }
             if (Directory.Exists(rootPath + filename))
                 return new ProjectItemProxy(items.AddFromDirectory(rootPath + filename));
-            return new ProjectItemProxy(items.AddFolder(filename, "{6BB5F8EF-4483-11D3-8BCF-00C04F8EC28C}"));
+            return new ProjectItemProxy(items.AddFolder(filename, EnvDTE.Constants.vsProjectItemKindPhysicalFolder));
         }
         protected IProjectItem InternalEnsureFile(EnvDTE.ProjectItems items, string rootPath, string filename)
         {
