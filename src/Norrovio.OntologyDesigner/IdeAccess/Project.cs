@@ -10,7 +10,7 @@ namespace Norrovio.OntologyDesigner.IdeAccess
 {
 	public class Project : BaseProjectItem, IProject
 	{
-		private global::EnvDTE.Project project;
+		private EnvDTE.Project project;
 
 		private string GetPath()
 		{
@@ -23,21 +23,21 @@ namespace Norrovio.OntologyDesigner.IdeAccess
 			{
 				if (this.project.ProjectItems.Count > 0)
 				{
-					global::EnvDTE.ProjectItem obj = this.project.ProjectItems.Item(1);
-					string text;
-					if (new Guid(obj.Kind) == VSConstants.GUID_ItemType_PhysicalFolder)
+					EnvDTE.ProjectItem firstItem = this.project.ProjectItems.Item(1);
+					string path;
+					if (new Guid(firstItem.Kind) == VSConstants.GUID_ItemType_PhysicalFolder)
 					{
-						text = obj.get_FileNames(0);
-						if (text.EndsWith("\\"))
+						path = firstItem.FileNames[0];
+						if (path.EndsWith("\\"))
 						{
-							text = text.Substring(0, text.Length - 1);
+							path = path.Substring(0, path.Length - 1);
 						}
 					}
 					else
 					{
-						text = this.project.ProjectItems.Item(1).get_FileNames(0);
+						path = this.project.ProjectItems.Item(1).FileNames[0];
 					}
-					directoryName = System.IO.Path.GetDirectoryName(text);
+					directoryName = System.IO.Path.GetDirectoryName(path);
 					if (!directoryName.EndsWith("\\"))
 					{
 						directoryName += "\\";
@@ -57,10 +57,10 @@ namespace Norrovio.OntologyDesigner.IdeAccess
 
 		private bool GetIsWebsite()
 		{
-			return this.project.Object is global::VsWebSite.VSWebSite;
+			return this.project.Object is VsWebSite.VSWebSite;
 		}
 
-		public Project(global::EnvDTE.Project project)
+		public Project(EnvDTE.Project project)
 		{
 			ObjectHelper.CheckNotNull(project, "project");
 			this.project = project;
@@ -91,7 +91,7 @@ namespace Norrovio.OntologyDesigner.IdeAccess
 
 		public IProjectItem GetItem(string filename)
 		{
-			global::EnvDTE.ProjectItem projectItem = this.InternalFindItem(this.project.ProjectItems, filename);
+			EnvDTE.ProjectItem projectItem = this.InternalFindItem(this.project.ProjectItems, filename);
 			if (projectItem != null)
 			{
 				return new ProjectItemProxy(projectItem);

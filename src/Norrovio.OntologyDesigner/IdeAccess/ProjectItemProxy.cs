@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Microsoft.VisualStudio;
 using Norrovio.OntologyDesigner.Common.EditorDependencies;
 using Norrovio.Utils.Helpers;
 
@@ -8,9 +9,9 @@ namespace Norrovio.OntologyDesigner.IdeAccess
 {
 	public class ProjectItemProxy : BaseProjectItem, IProjectItem
 	{
-		private global::EnvDTE.ProjectItem item;
+		private EnvDTE.ProjectItem item;
 
-		public ProjectItemProxy(global::EnvDTE.ProjectItem item)
+		public ProjectItemProxy(EnvDTE.ProjectItem item)
 		{
 			ObjectHelper.CheckNotNull(item, "item");
 			this.item = item;
@@ -22,12 +23,12 @@ namespace Norrovio.OntologyDesigner.IdeAccess
 			{
 				throw new ArgumentOutOfRangeException("index");
 			}
-			string text = this.item.get_FileNames((short)(index + 1));
-			if (text.Last<char>() == '\\')
+			string path = this.item.FileNames[(short)(index + 1)];
+			if (path.Last() == '\\')
 			{
-				text = text.Substring(0, text.Length - 1);
+				path = path.Substring(0, path.Length - 1);
 			}
-			string directoryName = System.IO.Path.GetDirectoryName(text);
+			string directoryName = System.IO.Path.GetDirectoryName(path);
 			if (!directoryName.EndsWith("\\"))
 			{
 				directoryName += "\\";
@@ -41,17 +42,17 @@ namespace Norrovio.OntologyDesigner.IdeAccess
 			{
 				throw new ArgumentOutOfRangeException("index");
 			}
-			string text = this.item.get_FileNames((short)(index + 1));
-			if (text.Last<char>() == '\\')
+			string path = this.item.FileNames[(short)(index + 1)];
+			if (path.Last() == '\\')
 			{
-				text = text.Substring(0, text.Length - 1);
+				path = path.Substring(0, path.Length - 1);
 			}
-			return System.IO.Path.GetFileName(text);
+			return System.IO.Path.GetFileName(path);
 		}
 
 		public IProjectItem GetItem(int index)
 		{
-			if (new Guid(this.item.Kind) != global::Microsoft.VisualStudio.VSConstants.GUID_ItemType_PhysicalFolder)
+			if (new Guid(this.item.Kind) != VSConstants.GUID_ItemType_PhysicalFolder)
 			{
 				throw new InvalidOperationException("Cannot get subitem: this item is not a folder!");
 			}
@@ -64,11 +65,11 @@ namespace Norrovio.OntologyDesigner.IdeAccess
 
 		public IProjectItem GetItem(string filename)
 		{
-			if (new Guid(this.item.Kind) != global::Microsoft.VisualStudio.VSConstants.GUID_ItemType_PhysicalFolder)
+			if (new Guid(this.item.Kind) != VSConstants.GUID_ItemType_PhysicalFolder)
 			{
 				throw new InvalidOperationException("Cannot get subitem: this item is not a folder!");
 			}
-			global::EnvDTE.ProjectItem projectItem = this.InternalFindItem(this.item.ProjectItems, filename);
+			EnvDTE.ProjectItem projectItem = this.InternalFindItem(this.item.ProjectItems, filename);
 			if (projectItem != null)
 			{
 				return new ProjectItemProxy(projectItem);
@@ -93,7 +94,7 @@ namespace Norrovio.OntologyDesigner.IdeAccess
 
 		public IProjectItem EnsureFolder(string filename)
 		{
-			if (new Guid(this.item.Kind) != global::Microsoft.VisualStudio.VSConstants.GUID_ItemType_PhysicalFolder)
+			if (new Guid(this.item.Kind) != VSConstants.GUID_ItemType_PhysicalFolder)
 			{
 				throw new InvalidOperationException("Cannot perform EnsureFolder on non-folder project item!");
 			}
@@ -102,7 +103,7 @@ namespace Norrovio.OntologyDesigner.IdeAccess
 
 		public IProjectItem EnsureFile(string filename)
 		{
-			if (new Guid(this.item.Kind) != global::Microsoft.VisualStudio.VSConstants.GUID_ItemType_PhysicalFolder)
+			if (new Guid(this.item.Kind) != VSConstants.GUID_ItemType_PhysicalFolder)
 			{
 				throw new InvalidOperationException("Cannot perform EnsureFile on non-folder project item!");
 			}
@@ -145,19 +146,19 @@ namespace Norrovio.OntologyDesigner.IdeAccess
 			get
 			{
 				Guid guid = new Guid(this.item.Kind);
-				if (guid == global::Microsoft.VisualStudio.VSConstants.GUID_ItemType_PhysicalFile)
+				if (guid == VSConstants.GUID_ItemType_PhysicalFile)
 				{
 					return "File";
 				}
-				if (guid == global::Microsoft.VisualStudio.VSConstants.GUID_ItemType_PhysicalFolder)
+				if (guid == VSConstants.GUID_ItemType_PhysicalFolder)
 				{
 					return "Folder";
 				}
-				if (guid == global::Microsoft.VisualStudio.VSConstants.GUID_ItemType_VirtualFolder)
+				if (guid == VSConstants.GUID_ItemType_VirtualFolder)
 				{
 					return "VirtualFolder";
 				}
-				if (guid == global::Microsoft.VisualStudio.VSConstants.GUID_ItemType_SubProject)
+				if (guid == VSConstants.GUID_ItemType_SubProject)
 				{
 					return "Subproject";
 				}

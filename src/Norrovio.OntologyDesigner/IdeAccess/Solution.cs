@@ -9,9 +9,9 @@ namespace Norrovio.OntologyDesigner.IdeAccess
 {
 	public class Solution : ISolution
 	{
-		private global::EnvDTE.Solution solution;
+		private EnvDTE.Solution solution;
 
-		public Solution(global::EnvDTE.Solution solution)
+		public Solution(EnvDTE.Solution solution)
 		{
 			ObjectHelper.CheckNotNull(solution, "solution");
 			this.solution = solution;
@@ -23,16 +23,16 @@ namespace Norrovio.OntologyDesigner.IdeAccess
 			{
 				throw new ArgumentOutOfRangeException("index");
 			}
-			return new global::Norrovio.OntologyDesigner.IdeAccess.Project(this.solution.Item(index + 1));
+			return new Project(this.solution.Item(index + 1));
 		}
 
 		public IProject GetItem(string name, IProject fallback)
 		{
-			foreach (IProject current in this.GetAll())
+			foreach (IProject project in this.GetAll())
 			{
-				if (current.Name == name)
+				if (project.Name == name)
 				{
-					return current;
+					return project;
 				}
 			}
 			return fallback;
@@ -40,8 +40,8 @@ namespace Norrovio.OntologyDesigner.IdeAccess
 
 		public IEnumerable<IProject> GetAll()
 		{
-			return (from p in this.solution.Projects.Cast<global::EnvDTE.Project>()
-				 select new global::Norrovio.OntologyDesigner.IdeAccess.Project(p)).ToList<global::Norrovio.OntologyDesigner.IdeAccess.Project>();
+			return (from p in this.solution.Projects.Cast<EnvDTE.Project>()
+				 select new Project(p)).ToList();
 		}
 
 		public int Count
