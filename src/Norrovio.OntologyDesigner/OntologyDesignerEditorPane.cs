@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Runtime.InteropServices;
-using Norrovio.OntologyDesigner.Base.Ontology;
 using Norrovio.OntologyDesigner.Common;
 using Norrovio.OntologyDesigner.IdeAccess;
 using Norrovio.OntologyDesigner.Specialized.Scripts;
@@ -107,7 +106,7 @@ namespace Norrovio.OntologyDesigner
             {
                 definitionFileName = "Native.definition";
             }
-            var ideProject = ((EnvDTE.Solution)((DTE2)serviceProvider.GetService(typeof(EnvDTE.DTE))).Solution).FindProjectItem(pszMkDocument).ContainingProject;
+            var ideProject = ((DTE2)serviceProvider.GetService(typeof(EnvDTE.DTE))).Solution.FindProjectItem(pszMkDocument).ContainingProject;
             var templatePaths = new List<string>();
             ProjectItem templateFolder;
             try
@@ -131,7 +130,7 @@ namespace Norrovio.OntologyDesigner
                     .ProjectItems.Item(definitionFileName);
                 try
                 {
-                    Norrovio.OntologyDesigner.Specialized.Scripts.ScriptRepository.LoadFromFile(folder.ProjectItems.Item("ModelGeneration.py").FileNames[0]);
+                    ScriptRepository.LoadFromFile(folder.ProjectItems.Item("ModelGeneration.py").FileNames[0]);
                 }
                 catch { }
                 if (item == null || new Guid(item.Kind) != VSConstants.GUID_ItemType_PhysicalFile)
@@ -267,7 +266,7 @@ namespace Norrovio.OntologyDesigner
 
         public int IsDocDataDirty(out int pfDirty)
         {
-            pfDirty = document != null && ((BaseDefinition)document.Definition).Changed ? 1 : 0;
+            pfDirty = document != null && document.Definition.Changed ? 1 : 0;
             return VSConstants.S_OK;
         }
 
