@@ -35,7 +35,7 @@ namespace Norrovio.OntologyDesigner.IdeAccess
 					}
 					else
 					{
-						path = this.project.ProjectItems.Item(1).FileNames[0];
+						path = firstItem.FileNames[0];
 					}
 					directoryName = System.IO.Path.GetDirectoryName(path);
 					if (!directoryName.EndsWith("\\"))
